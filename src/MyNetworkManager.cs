@@ -13,6 +13,7 @@ public class MyNetworkManager : NetworkManager
     private int rnd_id = 0, opponent_rnd_id = 0;
     private int udp_localPort = 47777, udp_remotePort = 19784;
     private string opponent_ip = string.Empty;
+    public string broadcast_address = IPAddress.Broadcast.ToString();
     //
     void Awake ()
     {
@@ -49,6 +50,8 @@ public class MyNetworkManager : NetworkManager
         {
             if (NoConnectios())
             {
+                if (opponent_ip != string.Empty)
+                    networkAddress = opponent_ip;
                 StartClient();
             }
             else
@@ -123,6 +126,12 @@ public class MyNetworkManager : NetworkManager
     void Update ()
     {
         UpdateGUI();
+        update_timer += Time.deltaTime;
+        if (update_timer > 1f)
+        {
+            update_timer = 0f;
+            SendData();
+        }
     }
     //
     void UpdateGUI()
@@ -175,7 +184,7 @@ public class MyNetworkManager : NetworkManager
         Debug.Log("Start: " + Network.player.ipAddress + "|" + rnd_id);
 
         udp_sender = new UdpClient(udp_localPort, AddressFamily.InterNetwork);
-        IPEndPoint RemoteIpEndPoint = new IPEndPoint(IPAddress.Broadcast, udp_remotePort);
+        IPEndPoint RemoteIpEndPoint = new IPEndPoint(IPAddress.Parse(broadcast_address), udp_remotePort);
         udp_sender.Connect(RemoteIpEndPoint);
     }
     //

@@ -29,7 +29,8 @@ public class MyNotifications : MonoBehaviour
 	//
 	public static void RequestPermission ()
 	{
-
+		// There is no notification device here: the permission is granted.
+		is_active = 1;
 	}
 	//
 	public static void Init ()

@@ -2,6 +2,32 @@ using UnityEngine;
 
 namespace ReadySprings
 {
+	/// <summary>
+	/// A damped spring. Each Update, stepped by a time delta, pulls the velocity toward the desired
+	/// value by the delta from the current one and damps it; the caller moves its value by that
+	/// velocity (a direction is turned about it).
+	/// </summary>
+	public abstract class Spring<T>
+	{
+		public float strength = 100.0f;
+		public float damping = 20.0f;
+		public T velocity;
+		
+		protected abstract T Add( T a, T b );
+		protected abstract T Sub( T a, T b );
+		protected abstract T Mul( T a, float b );
+		
+		protected virtual T GetDelta(T desValue, T curValue) {
+			return Sub(desValue, curValue);
+		}
+		
+		public T Update(T desValue, T curValue, float deltaTime) {
+			T force = Sub(Mul(GetDelta(desValue, curValue), strength), Mul(velocity, damping));
+			velocity = Add(velocity, Mul(force, deltaTime));
+			return velocity;
+		}
+	}
+	
 	public class SpringVec3 : Spring<Vector3>
 	{
 		protected override Vector3 Add( Vector3 a, Vector3 b ) {

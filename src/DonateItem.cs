@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DonateItem : MonoBehaviour
+{
+	public string id;
+	public TextMesh price;
+}

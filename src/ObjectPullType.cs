@@ -1,0 +1,4 @@
+public enum ObjectPullType
+{
+	Expl_Plus_Big
+}

@@ -1,0 +1,4 @@
+public enum WWW_MODE
+{
+	SAVE_RESULTS
+}
