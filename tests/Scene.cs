@@ -7,7 +7,7 @@ using Xunit;
 
 // A new scene for each test with what every scene of the game holds (Main, BridgePHP, the sound,
 // the menu), and what the scripts log during the test.
-public class Scene : IDisposable
+public class Scene
 {
 	static StringWriter log;
 	public Menu menu;
@@ -51,10 +51,5 @@ public class Scene : IDisposable
 	{
 		for (int i = 0; i < count; i++)
 			Engine.Frame(deltaTime);
-	}
-
-	public void Dispose ()
-	{
-		Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
 	}
 }

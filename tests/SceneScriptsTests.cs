@@ -185,7 +185,7 @@ public class SceneScriptsTests : Scene
 	public void SpringsDriveTheirValueToTheDesiredOne ()
 	{
 		SpringVec3 spring = new SpringVec3();
-		Vector3 value = Vector3.zero, desired = new Vector3(1, 2, 3);
+		Vector3 value = new Vector3(), desired = new Vector3(1, 2, 3);
 		for (int i = 0; i < 300; i++)
 			value = value + spring.Update(desired, value, 0.01f) * 0.01f;
 		Near(2, value.y);
