@@ -13,8 +13,7 @@ public class CarController : MonoBehaviour
 	// Takes a free (inactive) pooled object of the type, places and activates it.
 	public void ShowExplosion (ObjectPullType type, Vector3 position, Quaternion rotation)
 	{
-		GameObject[] pull = pull_expl_plus_big;
-		foreach (GameObject go in pull)
+		foreach (GameObject go in pull_expl_plus_big)
 		{
 			if (!go.activeSelf)
 			{
