@@ -95,7 +95,7 @@ public class MyNetworkManager : NetworkManager
     public override void OnStartServer()
     {
         Debug.Log("OnStartServer");
-        NetworkServer.RegisterHandler(39, this.OnSceneLoad);
+        NetworkServer.RegisterHandler(MsgType.Scene, this.OnSceneLoad);
         base.OnStartServer();
     }
     //

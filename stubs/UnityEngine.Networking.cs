@@ -24,6 +24,11 @@ namespace UnityEngine.Networking
 		public NetworkConnection conn;
 	}
 
+	public static class MsgType
+	{
+		public const short Scene = 39;
+	}
+
 	public delegate void NetworkMessageDelegate (NetworkMessage netMsg);
 
 	public static class NetworkServer

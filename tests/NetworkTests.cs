@@ -84,7 +84,7 @@ public class NetworkTests : IClassFixture<NetworkScene>
 		Assert.Contains("it is local client.", Scene.Log);
 		NetworkConnection remote = net.RemoteClientJoins();
 		Assert.Contains("it is real player.", Scene.Log);
-		net.RemoteClientSends(remote, 39);
+		net.RemoteClientSends(remote, MsgType.Scene);
 		Assert.Contains("OnScene Load", Scene.Log);
 		net.MyDisconnect();
 
