@@ -42,7 +42,7 @@ public class SteamStatsAndAchievements : MonoBehaviour {
 		OnLeaderboardFindResultCallResult = CallResult<LeaderboardFindResult_t>.Create(OnLeaderboardFindResult);
 		
 		m_UserStatsStored = Callback<UserStatsStored_t>.Create(OnUserStatsStored);
-		m_UserAchievementStored = Callback<UserAchievementStored_t>.Create(new Callback<UserAchievementStored_t>.DispatchDelegate(this.OnAchievementStored));
+		m_UserAchievementStored = Callback<UserAchievementStored_t>.Create(OnAchievementStored);
 		
 
 		// Handles are built from fixed ids instead of the find results, so uploads go to these
