@@ -235,61 +235,61 @@ public class Purchaser : MonoBehaviour, IStoreListener
     //	
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args)
     {
-        string validat_id = args.purchasedProduct.definition.id;
-        Main.DebugLog("ProcessPurchase is starting... ID: " + validat_id + ", iso: " + args.purchasedProduct.metadata.isoCurrencyCode + ", title: " + args.purchasedProduct.metadata.localizedTitle + ", price: " + args.purchasedProduct.metadata.localizedPrice);
+        string product_id = args.purchasedProduct.definition.id;
+        Main.DebugLog("ProcessPurchase is starting... ID: " + product_id + ", iso: " + args.purchasedProduct.metadata.isoCurrencyCode + ", title: " + args.purchasedProduct.metadata.localizedTitle + ", price: " + args.purchasedProduct.metadata.localizedPrice);
         Main.DebugLog("Receipt: " + args.purchasedProduct.receipt);
-        string sgnd = string.Empty;
-        string srceipt = string.Empty;
+        string signature = string.Empty;
+        string receipt = string.Empty;
         //
-        if (validat_id.Contains(donate_pack_1))
+        if (product_id.Contains(donate_pack_1))
         {
             //coins
             //
             Menu.I.AddCoins(1000, "Purchase", Purchaser.donate_pack_1);            
-            Main.AnalyticsBusinessEvent(args.purchasedProduct.metadata.isoCurrencyCode, args.purchasedProduct.metadata.localizedPrice, Purchaser.donate_pack_1, sgnd, srceipt);
+            Main.AnalyticsBusinessEvent(args.purchasedProduct.metadata.isoCurrencyCode, args.purchasedProduct.metadata.localizedPrice, Purchaser.donate_pack_1, signature, receipt);
             //
-            Main.DebugLog("ProcessPurchase: SUCCESS. Product: '" + validat_id + "'");
+            Main.DebugLog("ProcessPurchase: SUCCESS. Product: '" + product_id + "'");
         }
-        else if (validat_id.Contains(donate_pack_5))
+        else if (product_id.Contains(donate_pack_5))
         {
             //coins
             //
             Menu.I.AddCoins(5000, "Purchase", Purchaser.donate_pack_5);
-            Main.AnalyticsBusinessEvent(args.purchasedProduct.metadata.isoCurrencyCode, args.purchasedProduct.metadata.localizedPrice, Purchaser.donate_pack_5, sgnd, srceipt);
+            Main.AnalyticsBusinessEvent(args.purchasedProduct.metadata.isoCurrencyCode, args.purchasedProduct.metadata.localizedPrice, Purchaser.donate_pack_5, signature, receipt);
             //
-            Main.DebugLog("ProcessPurchase: SUCCESS. Product: '" + validat_id + "'");
+            Main.DebugLog("ProcessPurchase: SUCCESS. Product: '" + product_id + "'");
         }
-        else if (validat_id.Contains(donate_pack_2))
+        else if (product_id.Contains(donate_pack_2))
         {
             //Remove ads
             //
-            Main.AnalyticsBusinessEvent(args.purchasedProduct.metadata.isoCurrencyCode, args.purchasedProduct.metadata.localizedPrice, Purchaser.donate_pack_2, sgnd, srceipt);
+            Main.AnalyticsBusinessEvent(args.purchasedProduct.metadata.isoCurrencyCode, args.purchasedProduct.metadata.localizedPrice, Purchaser.donate_pack_2, signature, receipt);
             //
             Main.SET_SecurePlayersPrefs("d2", 1);//Done buy ... //
             Main.DebugLog("ProcessPurchase: SUCCESS. Product: Remove Ads");
             Menu.I.CheckDonateItems();
         }
-        else if (validat_id.Contains(donate_pack_3))
+        else if (product_id.Contains(donate_pack_3))
         {
             //Doubler coins + remove ads
             //
-            Main.AnalyticsBusinessEvent(args.purchasedProduct.metadata.isoCurrencyCode, args.purchasedProduct.metadata.localizedPrice, Purchaser.donate_pack_3, sgnd, srceipt);
+            Main.AnalyticsBusinessEvent(args.purchasedProduct.metadata.isoCurrencyCode, args.purchasedProduct.metadata.localizedPrice, Purchaser.donate_pack_3, signature, receipt);
             //           
             Main.SET_SecurePlayersPrefs("d3", 1);//Done buy ... //
             Main.DebugLog("ProcessPurchase: SUCCESS. Product: Coins Doubler + Remove Ads");
             Menu.I.CheckDonateItems();
         }
-        else if (validat_id.Contains(donate_pack_4))
+        else if (product_id.Contains(donate_pack_4))
         {
             //remove fuel + coins doubler + remove ads
             //
-            Main.AnalyticsBusinessEvent(args.purchasedProduct.metadata.isoCurrencyCode, args.purchasedProduct.metadata.localizedPrice, Purchaser.donate_pack_4, sgnd, srceipt);
+            Main.AnalyticsBusinessEvent(args.purchasedProduct.metadata.isoCurrencyCode, args.purchasedProduct.metadata.localizedPrice, Purchaser.donate_pack_4, signature, receipt);
             //           
             Main.SET_SecurePlayersPrefs("d4", 1);//Done buy ... //
             Main.DebugLog("ProcessPurchase: SUCCESS. Product: Remove Fuel + Coins Doubler + Remove Ads");
             Menu.I.CheckDonateItems();
         }
-        else if (validat_id.Contains(donate_pack_6))
+        else if (product_id.Contains(donate_pack_6))
         {
             //Starter Pack
             //
@@ -307,7 +307,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
                     si.Buy(si.MaxLvl(), i);
             }
             //
-            Main.AnalyticsBusinessEvent(args.purchasedProduct.metadata.isoCurrencyCode, args.purchasedProduct.metadata.localizedPrice, Purchaser.donate_pack_6, sgnd, srceipt);
+            Main.AnalyticsBusinessEvent(args.purchasedProduct.metadata.isoCurrencyCode, args.purchasedProduct.metadata.localizedPrice, Purchaser.donate_pack_6, signature, receipt);
             //
             Main.SET_SecurePlayersPrefs("d6", 1);//Done buy ... //
             Menu.is_starter_pack=Menu.is_starter_pack_show_popup = false;
@@ -315,9 +315,9 @@ public class Purchaser : MonoBehaviour, IStoreListener
             if (WindowGUI.current==Menu.I.w_starter_pack)
                 Menu.I.w_garage.Show(false);
             //
-            Main.DebugLog("ProcessPurchase: SUCCESS. Product: '" + validat_id + "'");
+            Main.DebugLog("ProcessPurchase: SUCCESS. Product: '" + product_id + "'");
         }
-        else if (validat_id.Contains(donate_pack_7))
+        else if (product_id.Contains(donate_pack_7))
         {
             //Special Pack ====Super Speed
             //
@@ -329,7 +329,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
                     si.Buy(si.MaxLvl(), 2);
             }
             //
-            Main.AnalyticsBusinessEvent(args.purchasedProduct.metadata.isoCurrencyCode, args.purchasedProduct.metadata.localizedPrice, Purchaser.donate_pack_7, sgnd, srceipt);
+            Main.AnalyticsBusinessEvent(args.purchasedProduct.metadata.isoCurrencyCode, args.purchasedProduct.metadata.localizedPrice, Purchaser.donate_pack_7, signature, receipt);
             //
             Main.SET_SecurePlayersPrefs("d7", 1);//Done buy ... //
             Menu.is_special_pack_2 = Menu.is_special_pack_2_show_popup = false;
@@ -337,19 +337,19 @@ public class Purchaser : MonoBehaviour, IStoreListener
             if (WindowGUI.current == Menu.I.w_special_pack_2)
                 Menu.I.w_garage.Show(false);
             //
-            Main.DebugLog("ProcessPurchase: SUCCESS. Product: '" + validat_id + "'");
+            Main.DebugLog("ProcessPurchase: SUCCESS. Product: '" + product_id + "'");
             Menu.I.CheckDonateItems();
         }
-        else if (validat_id.Contains(donate_pack_8))
+        else if (product_id.Contains(donate_pack_8))
         {
             //halloween pack
             //1000 coins
             //
             Menu.I.AddCoins(1000, "Purchase", Purchaser.donate_pack_8);            
-            Main.AnalyticsBusinessEvent(args.purchasedProduct.metadata.isoCurrencyCode, args.purchasedProduct.metadata.localizedPrice, Purchaser.donate_pack_8, sgnd, srceipt);
+            Main.AnalyticsBusinessEvent(args.purchasedProduct.metadata.isoCurrencyCode, args.purchasedProduct.metadata.localizedPrice, Purchaser.donate_pack_8, signature, receipt);
             //
             Main.SET_SecurePlayersPrefs("d8", 1);//Done buy ... //
-            Main.DebugLog("ProcessPurchase: SUCCESS. Product: '" + validat_id + "'");
+            Main.DebugLog("ProcessPurchase: SUCCESS. Product: '" + product_id + "'");
             Menu.I.CheckDonateItems();
 
             if (WindowGUI.current == Menu.I.w_halloween_pack)
@@ -357,7 +357,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
         } 
         else
         {
-            Main.DebugLogError("ProcessPurchase: FAIL. Unrecognized product: '" + validat_id + "'");
+            Main.DebugLogError("ProcessPurchase: FAIL. Unrecognized product: '" + product_id + "'");
             return PurchaseProcessingResult.Pending;
         }
         SoundScript.PlaySound(SoundScript.Buy);
