@@ -20,7 +20,7 @@ public class MyNetworkManager : NetworkManager
         I = this;
     }
     //
-    public bool NoConnectios ()
+    public bool NoConnections ()
     {
         return (client == null || client.connection == null || client.connection.connectionId==-1);
     }
@@ -29,7 +29,7 @@ public class MyNetworkManager : NetworkManager
     {
         if (!IsClientConnected() && !NetworkServer.active)
         {
-            if (NoConnectios())
+            if (NoConnections())
             {
                 StartHost();
             }
@@ -48,7 +48,7 @@ public class MyNetworkManager : NetworkManager
     {
         if (!IsClientConnected() && !NetworkServer.active)
         {
-            if (NoConnectios())
+            if (NoConnections())
             {
                 if (opponent_ip != string.Empty)
                     networkAddress = opponent_ip;
@@ -67,7 +67,7 @@ public class MyNetworkManager : NetworkManager
     //
     public void MyDisconnect ()
     {
-        if (!NetworkServer.active && !IsClientConnected() && !NoConnectios())
+        if (!NetworkServer.active && !IsClientConnected() && !NoConnections())
         {
             StopClient();
         }
@@ -138,7 +138,7 @@ public class MyNetworkManager : NetworkManager
     {
         if (!IsClientConnected() && !NetworkServer.active)
         {
-            if (NoConnectios())
+            if (NoConnections())
             {
                 Menu.I.multiplayer_create_butt.SetActive(true);
                 Menu.I.multiplayer_connect_butt.SetActive(true);
@@ -229,11 +229,11 @@ public class MyNetworkManager : NetworkManager
         string ip = string.Empty;
         if (receivedText.Contains("|"))
         {
-            var splC = receivedText.Split('|');
-            if (splC.Length==2)
+            var parts = receivedText.Split('|');
+            if (parts.Length==2)
             {
-                ip = splC[0];
-                int.TryParse(splC[1], out id);
+                ip = parts[0];
+                int.TryParse(parts[1], out id);
             }
         }
 
